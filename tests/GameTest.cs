@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using UnityEngine;
 using Xunit;
 
 // The tests share one engine, so they run one at a time.
@@ -26,14 +28,19 @@ public abstract class GameTest
         if (File.Exists(Cfg)) File.Delete(Cfg);
     }
 
-    // Starts the game, types the commands, and gives back what it printed.
-    protected static string Play(string commands)
+    // Starts the game, types the commands, one a line, and gives back what it printed.
+    protected static string Play(params string[] commands)
     {
         TextWriter was = Console.Out;
         StringWriter sw = new StringWriter();
         Console.SetOut(sw);
-        try { Program.Run(new StringReader(commands)); }
+        try { Program.Run(new StringReader(string.Join("\n", commands))); }
         finally { Console.SetOut(was); }
         return sw.ToString();
     }
+
+    // The menu's status line is the last label of its window.
+    protected static string Status { get { return Engine.Controls.Last(c => c.StartsWith("label: ")).Substring(7); } }
+
+    protected static bool Open { get { return Engine.Controls.Contains("label: RAFT ADMIN MENU   v1.4.0"); } }
 }
