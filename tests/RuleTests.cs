@@ -7,7 +7,7 @@ public class RuleTests : GameTest
 {
     class Base
     {
-        int hidden = 7;
+        int hidden { get { return 7; } }
     }
 
     class Probe : Base
