@@ -144,17 +144,25 @@ public static class World
         Helper.SetCursorVisibleAndLockState(false, CursorLockMode.Locked);
 
         ItemManager.items.Clear();
-        string[] list = { "Plank", "Plank", "Rope", "Rope", "Plastic", "Plastic", "Scrap", "Scrap", "Nail", "Nail",
-                          "MetalIngot", "Metal ingot", "Hook_Scrap", "Grappling hook", "Bolt", "Metal bolt",
-                          "Hammer", "Building hammer", "Spear_Plank", "Wooden spear" };
-        for (int i = 0; i < list.Length; i += 2)
-        {
-            Item_Base it = new Item_Base();
-            it.UniqueName = list[i];
-            it.settings_Inventory.DisplayName = list[i + 1];
-            it.MaxUses = list[i] == list[i + 1] ? 1 : 50;
-            ItemManager.items.Add(it);
-        }
+        AddItem("Plank", "Plank", 1);
+        AddItem("Rope", "Rope", 1);
+        AddItem("Plastic", "Plastic", 1);
+        AddItem("Scrap", "Scrap", 1);
+        AddItem("Nail", "Nail", 1);
+        AddItem("MetalIngot", "Metal ingot", 1);
+        AddItem("Hook_Scrap", "Grappling hook", 40);
+        AddItem("Bolt", "Metal bolt", 1);
+        AddItem("Hammer", "Building hammer", 100);
+        AddItem("Spear_Plank", "Wooden spear", 30);
+    }
+
+    static void AddItem(string uniqueName, string displayName, int maxUses)
+    {
+        Item_Base it = new Item_Base();
+        it.UniqueName = uniqueName;
+        it.settings_Inventory.DisplayName = displayName;
+        it.MaxUses = maxUses;
+        ItemManager.items.Add(it);
     }
 
     static Network_Player NewPlayer(string name, Vector3 pos)

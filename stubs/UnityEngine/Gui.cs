@@ -2,7 +2,6 @@
 // OnGUI pass is kept as text, one line a control, and clicks and typed text are given by the
 // controls' text and names (Engine.Click, Engine.Type).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
