@@ -1,15 +1,9 @@
 using System;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class MenuTests : GameTest
 {
-    static GameObject Crosshair
-    {
-        get { return Resources.FindObjectsOfTypeAll(typeof(GameObject)).Cast<GameObject>().Single(g => g.name == "Crosshair"); }
-    }
-
     [Fact]
     public void EachWayOpensAndClosesAndTheCursorAndCrosshairFollow()
     {
@@ -18,13 +12,13 @@ public class MenuTests : GameTest
         Assert.True(Open);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
         Assert.True(Cursor.visible);
-        Assert.False(Crosshair.activeSelf);
+        Assert.False(World.Crosshair.activeSelf);
 
         Play("key P", "wait 0.3", "click X", "wait 0.02");
         Assert.False(Open);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.False(Cursor.visible);
-        Assert.True(Crosshair.activeSelf);
+        Assert.True(World.Crosshair.activeSelf);
 
         Play("key F7");
         Assert.True(Open);

@@ -126,6 +126,7 @@ public class GameManager
 public static class World
 {
     public static Network_Player Me, Other;
+    public static GameObject Crosshair;
 
     // Your player at the origin facing +z, another 30 m away, the HUD, and the item list.
     public static void Create()
@@ -138,7 +139,7 @@ public static class World
         Other = NewPlayer("Sam", new Vector3(18f, 0f, 24f));
         net.local = Me;
         Player.LocalPlayer = Me;
-        new GameObject("Crosshair");
+        Crosshair = new GameObject("Crosshair");
         GameManager.GameMode = GameMode.Normal;
         // The game locks and hides the cursor while you play.
         Helper.SetCursorVisibleAndLockState(false, CursorLockMode.Locked);

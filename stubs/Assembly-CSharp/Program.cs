@@ -74,8 +74,7 @@ public static class Program
         Console.WriteLine("inventory: " + (inv.Any() ? string.Join(", ", inv) : "empty"));
         Console.WriteLine("game mode: " + GameManager.GameMode);
         Console.WriteLine("cursor: " + Cursor.lockState + ", " + (Cursor.visible ? "visible" : "hidden"));
-        GameObject cross = Resources.FindObjectsOfTypeAll(typeof(GameObject)).Cast<GameObject>().First(g => g.name == "Crosshair");
-        Console.WriteLine("crosshair: " + (cross.activeSelf ? "active" : "hidden"));
+        Console.WriteLine("crosshair: " + (World.Crosshair.activeSelf ? "active" : "hidden"));
         foreach (PickupItem it in UnityEngine.Object.FindObjectsOfType(typeof(PickupItem)))
         {
             Vector3 pos = it.transform.position;

@@ -194,7 +194,7 @@ namespace UnityEngine
         static void Send(string method)
         {
             foreach (MonoBehaviour b in Live())
-                if (b.started && b.enabled && !b.dead && b.gameObject.activeSelf) Call(b, method);
+                if (b.started && b.enabled && b.gameObject.activeSelf) Call(b, method);
         }
 
         // Found by name, private ones too, as the engine does.
