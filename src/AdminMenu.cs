@@ -317,9 +317,9 @@ namespace RaftAdminMenu
 
             try
             {
-                // God mode refills stats every 0.4 s of scaled game time, and only while the menu
-                // is open.
-                if (open && godMode && Time.time - lastGod > 0.4f)
+                // God mode refills stats every 0.4 s of scaled game time, with the menu open or
+                // closed.
+                if (godMode && Time.time - lastGod > 0.4f)
                 {
                     lastGod = Time.time;
                     object p = LocalPlayer();
@@ -787,6 +787,8 @@ namespace RaftAdminMenu
             int each = total / drops;
             int extra = total - each * drops;
             int spawned = 0;
+            // Counts the items actually dropped, so a run cut short reports only those.
+            int done = 0;
 
             for (int d = 0; d < drops; d++)
             {
@@ -821,13 +823,14 @@ namespace RaftAdminMenu
                 }
 
                 spawned++;
+                done += amt;
                 // Only floating drops get a Drifter attached.
                 if (!atFeet) StartCoroutine(AttachDrifter(pos, target.transform, before));
                 // Drops are spaced 0.2 s apart.
                 yield return new WaitForSeconds(0.2f);
             }
 
-            status = "Spawned " + total + "x " + e.Name + " in " + spawned + " drops." + (atFeet ? "" : " Floating toward you.");
+            status = "Spawned " + done + "x " + e.Name + " in " + spawned + " drops." + (atFeet ? "" : " Floating toward you.");
         }
 
         Vector3 SpawnPos(Transform t)

@@ -15,12 +15,11 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
-    public void GodModeRefillsOnlyWhileTheMenuIsOpen()
+    public void GodModeKeepsRefillingWithTheMenuClosed()
     {
-        Play("key P", "click ME", "click GOD MODE: OFF  (click to turn on)", "hurt 30", "wait 0.5");
-        Assert.Equal(100f, Health(World.Me));
         Play("key P", "click ME", "click GOD MODE: OFF  (click to turn on)", "wait 0.3", "key P", "hurt 30", "wait 1");
-        Assert.Equal(70f, Health(World.Me));
+        Assert.False(Open);
+        Assert.Equal(100f, Health(World.Me));
     }
 
     [Fact]
