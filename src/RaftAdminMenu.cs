@@ -11,11 +11,11 @@ namespace RaftAdminMenu
 {
     public static class FileLog
     {
-        private static string p1;
-        private static string p2;
+        private static string pluginPath;
+        private static string desktopPath;
         private static bool inited;
-        public static string DesktopLog { get { Init(); return p2; } }
-        public static string PluginLog { get { Init(); return p1; } }
+        public static string DesktopLog { get { Init(); return desktopPath; } }
+        public static string PluginLog { get { Init(); return pluginPath; } }
         public static void Init()
         {
             // The flag is set before the lookups, so a failed lookup is never retried and its path
@@ -25,14 +25,14 @@ namespace RaftAdminMenu
             try
             {
                 string d = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
-                if (!string.IsNullOrEmpty(d)) p2 = Path.Combine(d, "RaftAdminMenu_log.txt");
+                if (!string.IsNullOrEmpty(d)) desktopPath = Path.Combine(d, "RaftAdminMenu_log.txt");
             }
             catch (Exception) {}
             try
             {
                 string a = System.Reflection.Assembly.GetExecutingAssembly().Location;
                 if (!string.IsNullOrEmpty(a))
-                    p1 = Path.Combine(Path.GetDirectoryName(a), "RaftAdminMenu.log");
+                    pluginPath = Path.Combine(Path.GetDirectoryName(a), "RaftAdminMenu.log");
             }
             catch (Exception) {}
         }
@@ -42,8 +42,8 @@ namespace RaftAdminMenu
             // For example "14:03:09  Menu host object created." followed by CRLF.
             string line = DateTime.Now.ToString("HH:mm:ss") + "  " + s + "\r\n";
             // Each file is written separately, so a failure on one path does not stop the other.
-            try { if (p1 != null) File.AppendAllText(p1, line); } catch (Exception) {}
-            try { if (p2 != null) File.AppendAllText(p2, line); } catch (Exception) {}
+            try { if (pluginPath != null) File.AppendAllText(pluginPath, line); } catch (Exception) {}
+            try { if (desktopPath != null) File.AppendAllText(desktopPath, line); } catch (Exception) {}
         }
     }
 
