@@ -548,7 +548,7 @@ namespace RaftAdminMenu
                             Toggle("corner button");
                     }
                     if (Time.realtimeSinceStartup < bannerUntil)
-                        GUI.Label(new Rect(8f, 40f, 700f, 24f), "Raft Admin Menu 1.4.0 is loaded - press " + AdminMenuPlugin.MenuKey + ", F7 or Insert, or click the button.", sBanner);
+                        GUI.Label(new Rect(8f, 40f, 700f, 24f), "Raft Admin Menu " + AdminMenuPlugin.Version + " is loaded - press " + AdminMenuPlugin.MenuKey + ", F7 or Insert, or click the button.", sBanner);
                 }
                 else
                 {
@@ -587,7 +587,7 @@ namespace RaftAdminMenu
             float h = win.height;
 
             GUI.Box(new Rect(0f, 0f, w, 40f), GUIContent.none, sTitleBar);
-            GUI.Label(new Rect(14f, 5f, 600f, 30f), "RAFT ADMIN MENU   v1.4.0", sTitle);
+            GUI.Label(new Rect(14f, 5f, 600f, 30f), "RAFT ADMIN MENU   v" + AdminMenuPlugin.Version, sTitle);
             if (GUI.Button(new Rect(w - 44f, 5f, 36f, 30f), "X", sBtnRed)) Toggle("X button");
 
             GUI.Box(new Rect(0f, 40f, 160f, h - 40f), GUIContent.none, sSide);
@@ -1151,7 +1151,7 @@ namespace RaftAdminMenu
         string BuildDiag()
         {
             StringBuilder sb = new StringBuilder();
-            sb.AppendLine("Raft Admin Menu 1.4.0");
+            sb.AppendLine("Raft Admin Menu " + AdminMenuPlugin.Version);
             sb.AppendLine("Unity " + Application.unityVersion + "   key=" + AdminMenuPlugin.MenuKey);
             sb.AppendLine("In world: " + InWorld() + "   Host: " + IsHost() + "   Items: " + items.Count);
             sb.AppendLine("Local player: " + (LocalPlayer() != null ? "FOUND via " + localSrc : "NOT FOUND"));

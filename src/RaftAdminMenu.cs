@@ -47,7 +47,7 @@ namespace RaftAdminMenu
         }
     }
 
-    [BepInPlugin("com.raftadmin.menu", "Raft Admin Menu", "1.4.0")]
+    [BepInPlugin("com.raftadmin.menu", "Raft Admin Menu", AdminMenuPlugin.Version)]
     public class AdminMenuPlugin : BaseUnityPlugin
     {
         public const string Version = "1.4.0";
