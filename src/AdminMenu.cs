@@ -188,8 +188,7 @@ namespace RaftAdminMenu
 
         static object Net(object player)
         {
-            object n = ReflectionHelper.Get(player, "Network");
-            return n ?? player;
+            return ReflectionHelper.Get(player, "Network") ?? player;
         }
 
         /// <summary>
@@ -944,7 +943,7 @@ namespace RaftAdminMenu
                     {
                         // first Vector3 is usually world position, second is
                         // usually the throw/drift direction
-                        args[k] = vectorSet ? (object)dir : (object)pos;
+                        args[k] = vectorSet ? dir : pos;
                         // Only the first Vector3 gets pos. Any later Vector3 parameter gets dir.
                         vectorSet = true;
                     }

@@ -5,7 +5,6 @@ using BepInEx;
 using BepInEx.Configuration;
 using BepInEx.Logging;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 namespace RaftAdminMenu
 {
@@ -30,7 +29,7 @@ namespace RaftAdminMenu
             catch (Exception) {}
             try
             {
-                string a = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                string a = Assembly.GetExecutingAssembly().Location;
                 if (!string.IsNullOrEmpty(a))
                     pluginPath = Path.Combine(Path.GetDirectoryName(a), "RaftAdminMenu.log");
             }
