@@ -1084,14 +1084,14 @@ namespace RaftAdminMenu
 
             // playersCache holds Network_Player objects, so the local player is compared through
             // Net(me). Unity's == compares by identity.
-            UnityEngine.Object me2 = me != null ? Net(me) as UnityEngine.Object : null;
+            UnityEngine.Object meNet = me != null ? Net(me) as UnityEngine.Object : null;
 
             playerScroll = GUILayout.BeginScrollView(playerScroll, GUILayout.Height(areaH - 90f));
             for (int i = 0; i < playersCache.Length; i++)
             {
                 UnityEngine.Object p = playersCache[i];
                 if (p == null) continue;
-                bool isMe = me2 != null && p == me2;
+                bool isMe = meNet != null && p == meNet;
 
                 GUILayout.BeginHorizontal();
                 GUILayout.Label(PlayerName(p) + (isMe ? "  (you)" : ""), sLabel, GUILayout.Width(250f), GUILayout.Height(32f));
